@@ -415,28 +415,28 @@ namespace TiffFormBase
 
 
 		/// <summary>
-		/// This applies the digit check and the 4294967295 limit to the lines of the values box.
-		/// The lines of this box are read only in OKButton_Click.
+		/// This applies the digit check and the 4294967295 limit to the lines of this box, which
+		/// OKButton_Click reads as the second values.
 		/// </summary>
 		private void RationalSecondTextBox_TextChanged(object sender, System.EventArgs e)
 		{
-			for(int line =0; line < TagValuesTextBox.Lines.Length; line++)
+			for(int line =0; line < RationalSecondTextBox.Lines.Length; line++)
 			{
-				if (TagValuesTextBox.Text.Equals("")) { return; }
-				if (TagValuesTextBox.Lines[line].Equals("")) { return; }
+				if (RationalSecondTextBox.Text.Equals("")) { return; }
+				if (RationalSecondTextBox.Lines[line].Equals("")) { return; }
 				// Check the last character is a number
-				Char lastChar = TagValuesTextBox.Lines[line][TagValuesTextBox.Lines[line].Length -1];
+				Char lastChar = RationalSecondTextBox.Lines[line][RationalSecondTextBox.Lines[line].Length -1];
 				if (lastChar < '0' || lastChar > '9') 
 				{
 					MessageBox.Show("Invalid input data","Error");
-					TagValuesTextBox.Text="";
+					RationalSecondTextBox.Text="";
 					return;
 				}
-				// Check if the numerators number is greater than 4294967295
-				if(Convert.ToInt64(TagValuesTextBox.Lines[line]) > 4294967295)
+				// Check if the second value is greater than 4294967295
+				if(Convert.ToInt64(RationalSecondTextBox.Lines[line]) > 4294967295)
 				{
 					MessageBox.Show("This tag can't greater than 4294967295","TIFF TAG C# Sample");
-					TagValuesTextBox.Text="";							
+					RationalSecondTextBox.Text="";							
 					
 				}
 			}
