@@ -9,6 +9,7 @@
 using System;
 using System.Drawing;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace TiffFormBase
@@ -265,18 +266,17 @@ namespace TiffFormBase
 		}
 
 		/// <summary>
-		/// Only the last character is checked, so each keystroke is validated as it is added, and a
-		/// non-digit clears the whole ID. Setting Text to "" fires this handler again, and the
-		/// empty check makes that call do nothing. MaxLength 5 keeps the number well within Int64.
+		/// The whole ID is checked, so a non-digit typed or pasted anywhere clears it. Setting Text
+		/// to "" fires this handler again, and the empty check makes that call do nothing.
+		/// MaxLength 5 keeps the number well within Int64.
 		/// A value such as 70000 passes the digit check but fails the 65535 limit and is cleared.
 		/// </summary>
 		private void TagIDTextBox_TextChanged(object sender, System.EventArgs e)
 		{
 			if (!TagIDTextBox.Text.Equals(""))
 			{
-				// Check the last character is a number
-				Char lastChar = TagIDTextBox.Text[TagIDTextBox.Text.Length-1];
-				if (lastChar < '0' || lastChar > '9') 
+				// Check every character is a digit
+				if (!Int64.TryParse(TagIDTextBox.Text, NumberStyles.None, null, out _)) 
 				{
 					MessageBox.Show("Invalid input data","Error");
 					TagIDTextBox.Text="";
@@ -295,8 +295,8 @@ namespace TiffFormBase
 		}
 
 		/// <summary>
-		/// The method returns at the first empty line, before the count is recomputed. For example,
-		/// "10\r\n" stops at the empty second line and leaves the count unchanged.
+		/// Empty lines are skipped and not counted. For example, "10\r\n\r\n20\r\n" gives a count
+		/// of 2, and OKButton_Click reads the same two lines.
 		/// </summary>
 		private void TagValuesTextBox_TextChanged(object sender, System.EventArgs e)
 		{
@@ -304,13 +304,12 @@ namespace TiffFormBase
 			for(int line =0; line < TagValuesTextBox.Lines.Length; line++)
 			{
 				if (TagValuesTextBox.Text.Equals("")) { return; }
-				if (TagValuesTextBox.Lines[line].Equals("")) { return; }
+				if (TagValuesTextBox.Lines[line].Equals("")) { continue; }
 				
 				if(!TagTypeCombo.Text.Equals("ASCII"))
 				{
-					// Check the last character is a number
-					Char lastChar = TagValuesTextBox.Lines[line][TagValuesTextBox.Lines[line].Length-1];
-					if (lastChar < '0' || lastChar > '9') 
+					// Check every character is a digit, and the number fits in a long
+					if (!Int64.TryParse(TagValuesTextBox.Lines[line], NumberStyles.None, null, out _)) 
 					{
 						MessageBox.Show("Invalid input data","Error");
 						TagValuesTextBox.Text="";
@@ -423,10 +422,9 @@ namespace TiffFormBase
 			for(int line =0; line < RationalSecondTextBox.Lines.Length; line++)
 			{
 				if (RationalSecondTextBox.Text.Equals("")) { return; }
-				if (RationalSecondTextBox.Lines[line].Equals("")) { return; }
-				// Check the last character is a number
-				Char lastChar = RationalSecondTextBox.Lines[line][RationalSecondTextBox.Lines[line].Length -1];
-				if (lastChar < '0' || lastChar > '9') 
+				if (RationalSecondTextBox.Lines[line].Equals("")) { continue; }
+				// Check every character is a digit, and the number fits in a long
+				if (!Int64.TryParse(RationalSecondTextBox.Lines[line], NumberStyles.None, null, out _)) 
 				{
 					MessageBox.Show("Invalid input data","Error");
 					RationalSecondTextBox.Text="";
@@ -494,8 +492,9 @@ namespace TiffFormBase
 						// When type is "RATIONAL"
 						// Get values from Numerators and Second values text box
 						int k = 0;	// TagValues can't contain ' ', so use k to index TagValues
-						for (int i=0; i<Convert.ToInt64(TagCountTextBox.Text); i++)
+						for (int i=0; i<TagValuesTextBox.Lines.Length; i++)
 						{
+							if (TagValuesTextBox.Lines[i].Equals("")) { continue; } // Not counted
 							TagValues[k] = Convert.ToInt64(TagValuesTextBox.Lines[i]); // Numerators
 							// A second-value line that is missing or empty is stored as 0.
 							if(i < RationalSecondTextBox.Lines.Length) 
@@ -510,9 +509,10 @@ namespace TiffFormBase
 					default:
 						// When type is not "ASCII", and not "RATIONAL"
 						// get values directly
-						for (int i = 0; i<Convert.ToInt64(TagCountTextBox.Text); i++)
+						int j = 0;	// Empty lines are not counted, so use j to index TagValues
+						for (int i = 0; i<TagValuesTextBox.Lines.Length; i++)
 						{
-							TagValues[i] = Convert.ToInt64(TagValuesTextBox.Lines[i]);
+							if (!TagValuesTextBox.Lines[i].Equals("")) { TagValues[j++] = Convert.ToInt64(TagValuesTextBox.Lines[i]); }
 						}
 						break;
 				}

@@ -209,16 +209,20 @@ public class TiffFormTests
 		ComboBox type = Get<ComboBox>(form, "TagTypeCombo");
 		Assert.IsFalse(values.Enabled);
 		Answer(() => id.Text = "7a");
+		Answer(() => id.Text = "1a2");
 		Answer(() => id.Text = "70000");
-		Assert.AreEqual(new[] {"Error", "Error"}, shown);
+		Assert.AreEqual(new[] {"Error", "Error", "Error"}, shown);
 		Assert.AreEqual("", id.Text);
 		id.Text = "42";
 		Assert.IsTrue(values.Enabled);
 
 		Answer(() => values.Text = "256");
+		Answer(() => values.Text = "1\r\n-2");
 		Assert.AreEqual("", values.Text);
 		values.Text = "1\r\n2\r\n255";
 		Assert.AreEqual("3", count.Text);
+		values.Text = "1\r\n\r\n255\r\n";
+		Assert.AreEqual("2", count.Text);
 		type.SelectedItem = "ASCII";
 		Assert.AreEqual("", values.Text);
 		values.Text = "a b\r\nc";
@@ -226,16 +230,16 @@ public class TiffFormTests
 		Assert.IsFalse(Get<TextBox>(form, "RationalSecondTextBox").Enabled);
 		type.SelectedItem = "RATIONAL";
 		Assert.IsTrue(Get<TextBox>(form, "RationalSecondTextBox").Enabled);
-		Assert.AreEqual(3, shown.Count);
+		Assert.AreEqual(5, shown.Count);
 	}
 
 	[Test]
 	public void RationalSecondValuesAreCheckedAndWritten()
 	{
 		string file = Copy("two-pages-ii.tif");
-		AddTag(file, 1, "500", "RATIONAL", "3", "x", "4");
-		Assert.AreEqual(new[] {"Error", "TIFF Tag C# Sample"}, shown);
-		StringAssert.EndsWith("DATA:\r\n3 : 4\t", FullInfo(file, 1, 500, "RATIONAL", 1));
+		AddTag(file, 1, "500", "RATIONAL", "3\r\n\r\n5\r\n", "x", "1a2", "4\r\n\r\n6x", "4\r\n\r\n6");
+		Assert.AreEqual(new[] {"Error", "Error", "Error", "TIFF Tag C# Sample"}, shown);
+		StringAssert.EndsWith("DATA:\r\n3 : 4\t5 : 6\t", FullInfo(file, 1, 500, "RATIONAL", 2));
 	}
 
 	[Test]
