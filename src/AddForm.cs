@@ -531,7 +531,7 @@ namespace TiffFormBase
 							// The image number minus one is passed as the page. The (int) cast
 							// keeps only the low 32 bits, so 4294967295 is passed as -1. The loop
 							// stops at the first value the control rejects.
-							if (!BITiff1.AddNumericTagValue(TiffForm.fileName,(short)(TiffForm.imageNumber-1),(int)Convert.ToInt32(TagIDTextBox.Text),(short)type,(int)TagValues[i]))
+							if (!BITiff1.AddNumericTagValue(TiffForm.fileName,(short)(TiffForm.imageNumber-1),Convert.ToInt32(TagIDTextBox.Text),(short)type,(int)TagValues[i]))
 							{
 								MessageBox.Show(this,"Can't modified this tag","TIFF Tag C# Sample",MessageBoxButtons.OK);
 								break;
@@ -542,7 +542,7 @@ namespace TiffFormBase
 					else 
 					{
 						// ASCII tags skip the value array and pass the whole text as one string.
-						if(!BITiff1.AddStringTag(TiffForm.fileName,(short)(TiffForm.imageNumber-1),(int)Convert.ToInt32(TagIDTextBox.Text),TagValuesTextBox.Text))
+						if(!BITiff1.AddStringTag(TiffForm.fileName,(short)(TiffForm.imageNumber-1),Convert.ToInt32(TagIDTextBox.Text),TagValuesTextBox.Text))
 						{
 							MessageBox.Show(this,"Can't modified this tag","TIFF Tag C# Sample",MessageBoxButtons.OK);
 						}
