@@ -294,9 +294,9 @@ namespace TiffFormBase
 			}
 			foreach (int[] tag in BITiff1.GetTagList(fileName, (short)(imageNumber-1)))
 			{
-				int name = Array.IndexOf(baselineTagIDs, tag[0]);
+				int nameIndex = Array.IndexOf(baselineTagIDs, tag[0]);
 				System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(new string[] {
-					tag[0].ToString(), name < 0 ? "Unknown" : baselineTagNames[name],
+					tag[0].ToString(), nameIndex < 0 ? "Unknown" : baselineTagNames[nameIndex],
 					tag[1] < typeNames.Length ? typeNames[tag[1]] : typeNames[0], tag[2].ToString()});
 				item.Tag = tag;
 				TagListView.Items.Add(item);
