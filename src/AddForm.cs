@@ -42,14 +42,11 @@ namespace TiffFormBase
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 
-		// TIFF tag type codes
+		// TIFF tag type codes, which OKButton_Click passes as the type argument to AddNumericTagValue
 		private const int T_TYPE_BYTE = 1;
 		private const int T_TYPE_ASCII = 2;
 		private const int T_TYPE_SHORT = 3;
 		private const int T_TYPE_LONG = 4;
-		/// <summary>
-		/// OKButton_Click passes these codes as the type argument to AddNumericTagValue.
-		/// </summary>
 		private const int T_TYPE_RATIONAL = 5;
 
 		public AddForm()
@@ -491,7 +488,7 @@ namespace TiffFormBase
 					case T_TYPE_RATIONAL:
 						// When type is "RATIONAL"
 						// Get values from Numerators and Second values text box
-						int k = 0;	// TagValues can't contain ' ', so use k to index TagValues
+						int k = 0;	// Empty lines are not counted, so use k to index TagValues
 						for (int i=0; i<TagValuesTextBox.Lines.Length; i++)
 						{
 							if (TagValuesTextBox.Lines[i].Equals("")) { continue; } // Not counted
